@@ -1,0 +1,13 @@
+using UnityEngine;
+
+
+public class EmptyScene : MonoBehaviour {
+
+	void Start()
+	{
+ 	}
+
+	void Update()
+	{
+ 	}
+}
