@@ -672,7 +672,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         return ((System.Collections.IList)(knownTypes)).IndexOf(key);
     }
 
-    protected internal override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest) {
+    protected override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest) {
         switch (key) {
             case 0:
                 Write((Data.GameData)value, dest);
@@ -695,7 +695,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
     }
 
-    protected internal override object Deserialize(int key, object value, ProtoBuf.ProtoReader source) {
+    protected override object Deserialize(int key, object value, ProtoBuf.ProtoReader source) {
         switch (key) {
             case 0:
                 return Read((Data.GameData)value, source);

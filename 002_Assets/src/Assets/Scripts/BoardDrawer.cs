@@ -234,7 +234,7 @@ public class BoardDrawer : MonoBehaviour {
 
 		if( clickedIdxes.Count < prevClickedIdxes.Count ) {		// Remove current HOVER
 			DeactivateHoverBlocks( clickedIdxes );
-			SoundHelper.Play( "5_block_back_drag", 0.1f );
+			BMSoundHelper.Play( "5_block_back_drag", false, 0.1f );
 		}
 		else {												// hover one block at a time
 			GameObject blockToHover = GetBlockToHover( clickedIdxes );
@@ -273,13 +273,13 @@ public class BoardDrawer : MonoBehaviour {
 			if( PlayManager.userTrackLog.Count > 0 ) {
 				if( PlayLogic.Instance.EndWithStartBlock() ){
 				}
-				else SoundHelper.Play( "7_connect_effect", 0.6f );
+				else BMSoundHelper.Play( "7_connect_effect", false, 0.6f );
 				
 				AdjustAnimTrn( block );
 				FindInAllChildren( block, "pang" ).SetActive( true );
 			}
 		}
-		else SoundHelper.Play( "4_block_tap_drag", 2f );
+		else BMSoundHelper.Play( "4_block_tap_drag", false, 2f );
 
 		if( PlayManager.userTrackLog.Count > 0 ) {
 			BlockProperty prevBlockProperty = PlayManager.userTrackLog[ PlayManager.userTrackLog.Count - 1 ];
@@ -292,7 +292,7 @@ public class BoardDrawer : MonoBehaviour {
 
 		if( blockProperty.type.Equals( "star" ) )
 		{
-			SoundHelper.Play("14_pass_star", 0.6f);
+			BMSoundHelper.Play("14_pass_star", false, 0.6f);
 			FindInAllChildren( block, "star" ).GetComponent<tk2dSprite>().color = Color.white;
 		}
 		

@@ -76,7 +76,7 @@ public class CCQuest : MonoBehaviour {
             if (DataContainer<Data.Root>.Data.packageTables[1].levels[34].record.isClear && !IsClear("Clear80")) {
                 SetTrigger("Clear80");
             }
-            if (DataContainer<Data.Root>.Data.packageTables[4].levels[24].record.isClear && !IsClear("Clear250")) {
+            if (DataContainer<Data.Root>.Data.packageTables[5].levels[24].record.isClear && !IsClear("Clear250")) {
                 SetTrigger("Clear250");
             }
 

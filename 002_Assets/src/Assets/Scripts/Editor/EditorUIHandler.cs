@@ -80,7 +80,7 @@ public class EditorUIHandler : MonoBehaviour {
 
     public void ResetBlockNumber(Dictionary<string, object> level)
     {
-        Color32[] tempColorSet = EditorDataHandler.Instance.GetColorSet((int)level["colorSetIdx"]);
+        Color32[] tempColorSet = EditorDataHandler.Instance.GetColorSet((byte)level["colorSetIdx"]);
         int[] NumberOfColorBlocks = GetNumberOfColorBlocks();
 
         for (int i = 0; i < 6; i++)

@@ -87,7 +87,7 @@ public class MainSceneHandler : MonoBehaviour, IGameScene {
         }
     }
 
-    public void GoPlayScene() { Scene.ChangeTo("PuzzlePlayScene", DataHandler.LoadLastPlayedLevel()); }
+    public void GoPlayScene() { Scene.ChangeTo("PuzzlePlayScene", PlayDataHandler.Instance.LoadLastPlayedLevel()); }
 
     public void GoLevelScene()
     {

@@ -25,7 +25,7 @@ public class PackageButton : BMRecycler {
             packageName.transform.localPosition = new Vector3(0f, 0.8f, -1.1f);
             Package pack = DataContainer<Data.Root>.Data.packageTables[packageIdx];
             background.spriteName = string.Format("package_{0}", pack.name);
-            if(DataHandler.IsPackOpened(packageIdx))
+            if(PlayDataHandler.Instance.IsPackOpened(packageIdx))
             {
                 packageLock.SetActive(false);
             }

@@ -63,7 +63,7 @@ public class PackageSceneHandler : MonoBehaviour, IGameScene
             return;
         }
 
-        if (onPlayedLv.y == 44 && onPlayedLv.x < DataHandler.MaxPackIdx)
+        if (onPlayedLv.y == 44 && onPlayedLv.x < PlayDataHandler.Instance.GetPackCount() - 1)
         {
             scrollArea.Value = scrollValue[(int)onPlayedLv.x + 1];
         }

@@ -85,6 +85,7 @@ public static class PlayManager
 
     public static void PlayReceivedLevel(Dictionary<string, object> level)
     {
+        PlayManager.level = level;
         hintColorIdx = 0;
         uiHandler.SetPackName(level["packName"].ToString());
         uiHandler.SetLevelNumber((int)level["levelIdx"] + 1);

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using QuavoTiaUnityPluginForAndroid;
 
 public class PuzzlePlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 {
@@ -43,7 +42,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         AssignInstances();
         CCQuest.Instance.StartChecking();
         CurrencyCounterOverlayHandler.SetActive(true);
-        if (typeof(IDictionary<,>).IsAssignableFrom(level.GetType()))
+        if (level is IDictionary<string, object>)
         {
             // case for test code from Editor.
             GetBackground(0);
@@ -159,7 +158,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     IEnumerator CoShowClearPopup(Dictionary<string, object> clearInfo)
     {
         yield return new WaitForSeconds(0.3f);
-        SoundHelper.Play("18_connected_textpop", 0.3f);
+        BMSoundHelper.Play("18_connected_textpop", false, 0.3f);
         connectAnim.SetActive(true);
 
         yield return new WaitForSeconds(1.2f);

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using QuavoTiaUnityPluginForAndroid;
 
 public class PlayManagerService : MonoBehaviour {
     public static PlayManagerService Instance;

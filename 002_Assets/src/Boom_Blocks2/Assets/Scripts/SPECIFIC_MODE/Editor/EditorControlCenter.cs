@@ -174,7 +174,11 @@ public class EditorControlCenter : MonoBehaviour
 
     void PlayLevel()
     {
-        var level = dataHandler.GetCurrentLevel(LOAD_TYPE.EDITING_FIRST);
+        SaveCurrentLevel();
+        var level = new Dictionary<string, object>(dataHandler.GetCurrentLevel(LOAD_TYPE.EDITING_FIRST));
+        level["packName"] = packName;
+        level["isSpecialLevel"] = logic.IsSpecialLevel();
+        level["specialBlocks"] = logic.starBlocks;
         editorScene.PlayLevel(level);
     }
 

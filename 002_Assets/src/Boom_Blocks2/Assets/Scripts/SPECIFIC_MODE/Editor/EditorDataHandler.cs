@@ -1,11 +1,9 @@
-using DataBuilder;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using PriveLio.Extension;
 using PriveLio.Diagnostics;
 using JsonFx.Json;
 
