@@ -225,9 +225,9 @@ public static class Game
             sb.AppendLine("  " + go.name + ": \"" + tk2dText.text + "\"");
         }
         var sprite = go.GetComponent<tk2dBaseSprite>();
-        if (sprite != null && sprite.color.a > 0f && (sprite.spriteName != null || !sprite.color.Equals(Color.white)))
+        if (sprite != null && sprite.color.a > 0f)
         {
-            sb.AppendLine("  " + go.name + (sprite.spriteName == null ? "" : " sprite " + sprite.spriteName) + " colour " + sprite.color);
+            sb.AppendLine("  " + go.name + (sprite.spriteName == null ? "" : " sprite " + sprite.spriteName) + (sprite.color.Equals(Color.white) ? "" : " colour " + sprite.color));
         }
         var bar = go.GetComponent<SlicedProgressBar>();
         if (bar != null)
