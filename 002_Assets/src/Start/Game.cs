@@ -16,6 +16,8 @@ public static class Game
         Engine.Reset();
         Scene.Reset();
         BMPool.Reset();
+        QuestOverlay.isShowing = false;
+        CCQuest.NewClearedHere = false;
         DataBuild.Build();
         DataContainer<Data.Root>.SetPostfix(PlayerPrefs.GetString("DataSet", "A"));
         Scenes.Build();
