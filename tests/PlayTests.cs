@@ -122,6 +122,22 @@ public class PlayTests
     }
 
     [Fact]
+    public void RatePopupShowsOnceADayAfterLevelTwenty()
+    {
+        Start.Boot();
+        SkipTutorials();
+        Play(0, 19);
+        Solve(0, 19);
+        Start.Run("popup next");
+        Assert.Equal("RatePopup", Scene.PopupName);
+        Assert.Contains("levelNumber: \"21\"", Start.Run("popup later", "wait 1", "show"));
+        Play(0, 19);
+        Solve(0, 19);
+        Start.Run("popup next");
+        Assert.Null(Scene.PopupName);
+    }
+
+    [Fact]
     public void ClearOnAThreeColourLevelSetsItsQuest()
     {
         Start.Boot();
@@ -138,6 +154,9 @@ public class PlayTests
     public void HintNeedsFortyFiveCoinsAndDrawsTheSolution()
     {
         Start.Boot();
+        Play(0, 0);
+        Start.Run("wait 2", "click hintBtn");
+        Assert.Null(Scene.PopupName);
         SkipTutorials();
         Play(0, 3);
         Start.Run("click hintBtn");
