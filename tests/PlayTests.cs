@@ -67,6 +67,8 @@ public class PlayTests
         PlayDrawn(new[] { new byte[] { 1, 0 }, new byte[] { 2, 3 } });
         Assert.Equal(0, OnPath(Start.Run("drag 3", "show")));
         Assert.Equal(1, OnPath(Start.Run("drag 1 2", "show")));
+        PlayDrawn(new[] { new byte[] { 8, 0, 1, 2, 3, 4, 5, 6, 7 } });
+        Assert.Equal(1, OnPath(Start.Run("drag 8 7", "show")));
         PlayDrawn(new[] { new byte[] { 0, 1, 2 }, new byte[] { 10, 9, 8 } },
             new Dictionary<string, object> { { "blockIdx", 9 }, { "colorIdx", 0 }, { "type", "star" } });
         var shown = Start.Run("drag 0 1 2 10 9", "show");

@@ -388,7 +388,7 @@ public class PlayLogic : MonoBehaviour
 
         int diff = idx - prevIdx;
 
-        return diff == 1 || diff == -1 || diff == 8 || diff == -8;
+        return (diff == 1 || diff == -1) && idx / 8 == prevIdx / 8 || diff == 8 || diff == -8;
 
     }
 

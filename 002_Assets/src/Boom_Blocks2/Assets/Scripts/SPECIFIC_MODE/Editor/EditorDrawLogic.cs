@@ -138,7 +138,7 @@ public class EditorDrawLogic : MonoBehaviour
     bool IsNearBy(int index, int prevIndex)
     {
         int d = (index - prevIndex);
-        return d == 1 || d == -1 || d == 8 || d == -8;
+        return (d == 1 || d == -1) && index / 8 == prevIndex / 8 || d == 8 || d == -8;
     }
 
     bool IsSelectedColor(int idx)
