@@ -108,6 +108,8 @@ public class EditorTests
     public void InspectorChangesPackageLevelAndColours()
     {
         OpenEditor();
+        Assert.Contains("o1  S1  o0", Board(Start.Run("key 1", "drag 5 6 7", "key W", "set EditorControlCenter.levelIdx 5", "show")));
+        Assert.Contains("S0  o0  o0", Board(Start.Run("set EditorControlCenter.levelIdx 0", "show")));
         Assert.Contains("packName: \"Ocean\"", Start.Run("set EditorControlCenter.packName Ocean", "show"));
         Assert.Contains("levelIdx: \"6\"", Start.Run("set EditorControlCenter.levelIdx 5", "show"));
         Assert.Contains("color1 colour 250.201.82.255", Start.Run("set EditorControlCenter.colorSetIdx 2", "show"));

@@ -100,6 +100,7 @@ public class EditorControlCenter : MonoBehaviour
         SaveCurrentLevel();
         var level = dataHandler.GetLevel(packIdx, levelIdx, loadType);
         ApplyLevelToPanel(level);
+        levelIdx_prev = levelIdx;
         uiHandler.ApplyLevelToUi(level);
         boardDrawer.DrawEditorBoard(level);
         logic.Reset();
@@ -313,7 +314,9 @@ public class EditorControlCenter : MonoBehaviour
 
     void ApplyLevelIdx()
     {
-        GoSpecificLevel(packIdx, levelIdx, LOAD_TYPE.EDITING_FIRST);
+        int newLevelIdx = levelIdx;
+        levelIdx = levelIdx_prev; // 보이는 레벨은 이전 인덱스로 저장
+        GoSpecificLevel(packIdx, newLevelIdx, LOAD_TYPE.EDITING_FIRST);
     }
 
     void ApplyColorSetIdx()
