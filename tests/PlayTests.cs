@@ -102,6 +102,13 @@ public class PlayTests
         Solve(0, 44);
         Start.Run("popup next");
         Assert.Equal("PackageScene", Scene.Current);
+        Assert.Contains("levelNumber: \"45\"", Start.Run("back", "click play", "wait 1", "show"));
+        Assert.Equal(0f, Scene.Get("PuzzlePlayScene").GetComponentsInChildren<Transform>(false).First(x => x.name == "BoardRoot").localPosition.x);
+        for (int i = 0; i < 6 * 45; i++)
+        {
+            Start.Clear(i / 45, i % 45);
+        }
+        Assert.Equal(new Vector2(5, 44), PlayDataHandler.Instance.LoadLastArrivedPackAndLevelIdx());
     }
 
     [Fact]

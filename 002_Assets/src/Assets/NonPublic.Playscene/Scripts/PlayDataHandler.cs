@@ -34,7 +34,7 @@ public class PlayDataHandler : MonoBehaviour {
 
         Data.Package[] packages = DataContainer<Data.Root>.Data.packageTables;
 
-        int packIdx = Array.IndexOf(packages, packages.FirstOrDefault(x => { return !x.IsClear; }));
+        int packIdx = Array.IndexOf(packages, packages.FirstOrDefault(x => { return !x.IsClear; }) ?? packages.Last());
 
         Data.Level[] levels = packages[packIdx].levels;
 
@@ -55,7 +55,8 @@ public class PlayDataHandler : MonoBehaviour {
 
         int levelIdx = record.record.lastPlayedLevelIdx;
 
-        if (DataContainer<Data.Root>.Data.packageTables[packIdx].levels[levelIdx].record.isClear)
+        if (DataContainer<Data.Root>.Data.packageTables[packIdx].levels[levelIdx].record.isClear
+            && levelIdx + 1 < DataContainer<Data.Root>.Data.packageTables[packIdx].levels.Length)
         {
 
             levelIdx += 1;

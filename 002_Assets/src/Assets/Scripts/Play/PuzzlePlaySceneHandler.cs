@@ -235,6 +235,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         if((int)PlayManager.level["levelIdx"] == 44)
         {
             Scene.ChangeTo("PackageScene", null);
+            yield break;
         }
         PlayEffectHandler.Instance.ExitBoard();
         while (boardTrn.localPosition.x > -15f)
