@@ -300,6 +300,6 @@ public class EditorDataHandler : MonoBehaviour
 
     string DeleteLastLine(string input)
     {
-        return input.Remove(input.LastIndexOf(Environment.NewLine));
+        return input.Remove(input.LastIndexOf('\n'));
     }
 }
