@@ -83,6 +83,8 @@ public class EditorTests
         var shown = Start.Run("drag 5 6 7 15 14 13", "wait 2", "show");
         Assert.Equal(6, shown.Count(c => c == '#'));
         Assert.Null(Scene.PopupName);
+        Start.Run("click pauseBtn", "popup quit", "click LevelButton 1", "wait 2", "drag 41 40 32 33 34", "wait 3");
+        Assert.Equal("ClearPopup", Scene.PopupName);
     }
 
     [Fact]

@@ -42,6 +42,7 @@ public class PuzzlePlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         AssignInstances();
         CCQuest.Instance.StartChecking();
         CurrencyCounterOverlayHandler.SetActive(true);
+        SendedFromEditor = false;
         if (level is IDictionary<string, object>)
         {
             // case for test code from Editor.
