@@ -75,6 +75,21 @@ public class EditorTests
     }
 
     [Fact]
+    public void AShownLevelKeepsItsPathAndStarsThroughNavigationAndSaving()
+    {
+        OpenEditor();
+        var level = Start.Data.packageTables[0].levels[40];
+        var shown = Start.Run("set EditorControlCenter.levelIdx 40", "key W", "key Q", "show");
+        Assert.Contains("total: \"" + level.solution.Sum(x => x.Length) + "\"", shown);
+        Assert.Contains("*0", Board(shown));
+        Start.Run("click btnSavePack");
+        Start.Boot(keepPrefs: true);
+        Assert.Equal(6, Start.Data.packageTables.Length);
+        Assert.Equal(level.solution, Start.Data.packageTables[0].levels[40].solution);
+        Assert.Equal(level.special[0].blockIdx, Start.Data.packageTables[0].levels[40].special[0].blockIdx);
+    }
+
+    [Fact]
     public void PlayOpensTheDrawnLevelWhichDoesNotClear()
     {
         OpenEditor();

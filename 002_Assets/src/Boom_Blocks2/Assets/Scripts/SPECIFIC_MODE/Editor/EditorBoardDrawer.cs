@@ -37,6 +37,9 @@ public class EditorBoardDrawer : MonoBehaviour
     {
         this.level = level;
         DrawOccupyBlocks((byte[][])level["solution"]);
+        if (level.ContainsKey("special"))
+            foreach (var star in (List<Dictionary<string, object>>)level["special"])
+                DrawStarBlock((int)star["blockIdx"], (int)star["colorIdx"]);
     }
 
     public void DrawOccupyBlocks(byte[][] solution)

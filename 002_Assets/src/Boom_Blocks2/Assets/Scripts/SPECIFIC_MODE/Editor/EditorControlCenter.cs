@@ -104,6 +104,9 @@ public class EditorControlCenter : MonoBehaviour
         uiHandler.ApplyLevelToUi(level);
         boardDrawer.DrawEditorBoard(level);
         logic.Reset();
+        ((byte[][])level["solution"]).CopyTo(logic.Solution, 0); // 보이는 레벨을 이어서 편집
+        if (level.ContainsKey("special"))
+            logic.starBlocks = (List<Dictionary<string, object>>)level["special"];
     }
 
     void SaveCurrentLevel()

@@ -63,6 +63,8 @@ public class EditorDataHandler : MonoBehaviour
             levelDict.Add("colorSetIdx", level.colorsetIdx);
             levelDict.Add("levelIdx", i);
             levelDict.Add("packIdx", packIdx);
+            if (level.IsSpecialLevel)
+                levelDict.Add("special", level.special.Select(s => new Dictionary<string, object> { { "blockIdx", s.blockIdx }, { "colorIdx", s.colorIdx }, { "type", s.type } }).ToList());
             package.Add(levelDict);
         }
         packInfo = new Dictionary<string, object>();
@@ -118,7 +120,8 @@ public class EditorDataHandler : MonoBehaviour
         string path = string.Format("Assets/Data/text/packageTables.txt");
         string prevPackageTablesText = File.ReadAllText(path);
         var currentPackageTables = ((Dictionary<string, object>[])JsonReader.Deserialize(prevPackageTablesText)).ToList();
-        currentPackageTables.Add(packageTableElement);
+        if (IsNewPackage(packInfo["packName"].ToString()))
+            currentPackageTables.Add(packageTableElement);
         File.WriteAllText(path, JsonWriter.Serialize(currentPackageTables));
     }
 
