@@ -116,6 +116,7 @@ public class EditorTests
         Assert.Contains("message: \"package\nSaved\"", Start.Run("click btnSavePack", "show"));
         Start.Boot(keepPrefs: true);
         Assert.Equal("Moon", Start.Data.packageTables[6].name);
+        Assert.Equal("packageTables.Moon.levels.44", Start.Data.packageTables[6].levels[44].key);
         Scene.ChangeTo("PuzzlePlayScene", new Vector2(6, 44));
         Start.Run("wait 1", "drag 0 1 2 10 9 8", "wait 2");
         Assert.Equal("ClearPopup", Scene.PopupName);

@@ -142,7 +142,7 @@ public class EditorDataHandler : MonoBehaviour
         if (tables.Length > packIdx)
             return tables[packIdx].name;
         else
-            return string.Empty;
+            return GetPackName();
     }
 
     public Dictionary<string, object> GetLevel(int packIdx, int levelIdx, LOAD_TYPE loadType)
