@@ -35,7 +35,7 @@ public class EditorTests
         OpenEditor();
         Assert.Equal(1, Board(Start.Run("key 2", "drag 20 21", "show")).Split("S").Length - 1);
         Assert.Contains("count1: \"1\"", Start.Run("key 1", "drag 6 7 8", "show"));
-        var shown = Start.Run("key 1", "drag 5 6 7", "key 3", "drag 15 14", "key 2", "drag 30 31", "show");
+        var shown = Start.Run("key 1", "drag 5 6 7", "key 2", "drag 6", "key 3", "drag 15 14", "key 2", "drag 30 31", "show");
         Assert.DoesNotContain("o1", Board(shown));
         shown = Start.Run("drag 15 14 13", "show");
         Assert.Contains("total: \"6\"", shown);

@@ -143,7 +143,7 @@ public class EditorDrawLogic : MonoBehaviour
 
     bool IsSelectedColor(int idx)
     {
-        if (selectedColorIdx >= Solution.Length)
+        if (selectedColorIdx >= Solution.Length || Solution[selectedColorIdx] == null)
             return false;
         return Array.IndexOf(Solution[selectedColorIdx], (byte)idx) > -1;
     }
