@@ -82,7 +82,7 @@ public class EditorTests
         var shown = Start.Run("set EditorControlCenter.levelIdx 40", "key W", "key Q", "show");
         Assert.Contains("total: \"" + level.solution.Sum(x => x.Length) + "\"", shown);
         Assert.Contains("*0", Board(shown));
-        Start.Run("click btnSavePack");
+        Assert.Contains("levelIdx: \"42\"", Start.Run("click btnSavePack", "key W", "show"));
         Start.Boot(keepPrefs: true);
         Assert.Equal(6, Start.Data.packageTables.Length);
         Assert.Equal(level.solution, Start.Data.packageTables[0].levels[40].solution);

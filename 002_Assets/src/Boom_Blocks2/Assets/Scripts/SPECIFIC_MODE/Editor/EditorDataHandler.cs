@@ -87,11 +87,13 @@ public class EditorDataHandler : MonoBehaviour
 
     void SavePackageIntoTxt()
     {
+        var editing = package.Select(level => new Dictionary<string, object>(level)).ToList(); // 편집은 계속되므로 다듬지 않은 사본을 유지
         TrimPackage();
         string path = string.Format("Assets/Data/text/" + packInfo["packName"] + "_package.txt");
         string jsonText = JsonWriter.Serialize(package);
 
         File.WriteAllText(path, jsonText);
+        package = editing;
     }
 
     void TrimPackage()
