@@ -64,6 +64,7 @@ public class EditorTests
     public void NavigatingKeepsTheDrawingAndReloadRestoresTheData()
     {
         OpenEditor();
+        Assert.Contains("levelIdx: \"1\"", Start.Run("click arrowL", "show"));
         Start.Run("key 1", "drag 5 6 7");
         Assert.Contains("levelIdx: \"2\"", Start.Run("key W", "show"));
         var shown = Start.Run("click arrowL", "show");

@@ -92,6 +92,8 @@ public class EditorControlCenter : MonoBehaviour
     void GoRelativeLevel(int addedValue, LOAD_TYPE loadType)
     {
         var currentLevel = dataHandler.GetCurrentLevel(loadType);
+        if ((int)currentLevel["levelIdx"] + addedValue < 0)
+            return;
         GoSpecificLevel((int)currentLevel["packIdx"], (int)currentLevel["levelIdx"] + addedValue, loadType);
     }
 
