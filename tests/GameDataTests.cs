@@ -13,7 +13,7 @@ public class GameDataTests
         Assert.True(File.Exists("Assets/Resources/RootB.bytes"));
         Assert.Equal(6, Start.Data.packageTables.Length);
         Assert.All(Start.Data.packageTables, p => Assert.Equal(45, p.levels.Length));
-        var code = string.Concat(Directory.GetFiles(Path.Combine(Start.Repo(), "002_Assets/src/Assets"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
+        var code = string.Concat(Directory.GetFiles(Path.Combine(Start.Repo(), "Assets/src/Assets"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
         var briefs = Regex.Matches(code, "IsClear\\(\"(\\w+)\"\\)").Select(m => m.Groups[1].Value)
             .Concat(Start.Data.packageTables.Select(p => "Clear" + p.name)).Distinct().ToList();
         Assert.True(briefs.Count >= 29);

@@ -9,7 +9,7 @@ public static class Start
     public static string Repo()
     {
         var dir = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "002_Assets")))
+        while (!File.Exists(Path.Combine(dir, "Game.slnx")))
         {
             dir = Path.GetDirectoryName(dir);
         }
@@ -23,7 +23,7 @@ public static class Start
             var dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
             var text = Path.Combine(dir, "Assets/Data/text");
             Directory.CreateDirectory(text);
-            foreach (var file in Directory.GetFiles(Path.Combine(Repo(), "002_Assets/src/Assets/Data/text")))
+            foreach (var file in Directory.GetFiles(Path.Combine(Repo(), "Assets/src/Assets/Data/text")))
             {
                 File.Copy(file, Path.Combine(text, Path.GetFileName(file)));
             }
