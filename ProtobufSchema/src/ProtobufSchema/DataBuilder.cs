@@ -5,7 +5,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static readonly System.Type[] knownTypes = new System.Type[] { typeof(Data.GameData), typeof(Data.Level), typeof(Data.Level.SpecialBlock), typeof(Data.Package), typeof(Data.Quest), typeof(Data.Root) };
 
     static void Write(Data.GameData value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.GameData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.GameData), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.GameData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.GameData), value.GetType());
         string key = value.key;
         if (key == null) {
         } else {
@@ -20,7 +20,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 100: {
                 if (value == null) {
                     Data.GameData created = new Data.GameData();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string key = reader.ReadString();
@@ -30,7 +30,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.GameData created = new Data.GameData();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -39,14 +39,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.GameData created = new Data.GameData();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     static void Write(Data.Level value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.Level)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.Level)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level), value.GetType());
         byte[][] solution = value.solution;
         if (solution == null) {
         } else {
@@ -68,7 +68,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             foreach (Data.Level.SpecialBlock block in special) {
                 if (block == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)block, writer);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(block, writer);
                 Write(block, writer);
                 ProtoBuf.ProtoWriter.EndSubItem(token, writer);
             }
@@ -87,7 +87,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 1: {
                 if (value == null) {
                     Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 byte[][] oldItems = value.solution;
@@ -98,7 +98,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 byte[][] merged = new byte[oldCount + newItems.Count][];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.solution = merged;
                 break;
@@ -106,7 +106,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 2: {
                 if (value == null) {
                     Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 byte colorsetIdx = reader.ReadByte();
@@ -116,7 +116,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 3: {
                 if (value == null) {
                     Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 Data.Level.SpecialBlock[] oldItems = value.special;
@@ -130,7 +130,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 Data.Level.SpecialBlock[] merged = new Data.Level.SpecialBlock[oldCount + newItems.Count];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.special = merged;
                 break;
@@ -138,7 +138,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 100: {
                 if (value == null) {
                     Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string key = reader.ReadString();
@@ -148,7 +148,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -157,14 +157,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.Level created = new Data.Level();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     static void Write(Data.Level.SpecialBlock value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.Level.SpecialBlock)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level.SpecialBlock), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.Level.SpecialBlock)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level.SpecialBlock), value.GetType());
         int colorIdx = value.colorIdx;
         if (colorIdx == 0) {
         } else {
@@ -191,7 +191,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 1: {
                 if (value == null) {
                     Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 int number = reader.ReadInt32();
@@ -201,7 +201,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 2: {
                 if (value == null) {
                     Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 int number = reader.ReadInt32();
@@ -211,7 +211,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 3: {
                 if (value == null) {
                     Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -221,7 +221,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -230,14 +230,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     static void Write(Data.Package value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.Package)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Package), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.Package)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Package), value.GetType());
         string name = value.name;
         if (name == null) {
         } else {
@@ -280,7 +280,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             foreach (Data.Level level in levels) {
                 if (level == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.String, writer);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)level, writer);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(level, writer);
                 Write(level, writer);
                 ProtoBuf.ProtoWriter.EndSubItem(token, writer);
             }
@@ -299,7 +299,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 1: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -309,7 +309,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 2: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -319,7 +319,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 3: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 bool flag = reader.ReadBoolean();
@@ -329,7 +329,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 4: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 bool flag = reader.ReadBoolean();
@@ -339,7 +339,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 5: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -349,7 +349,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 6: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -359,7 +359,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 7: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 Data.Level[] oldItems = value.levels;
@@ -373,7 +373,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 Data.Level[] merged = new Data.Level[oldCount + newItems.Count];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.levels = merged;
                 break;
@@ -381,7 +381,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 100: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string key = reader.ReadString();
@@ -391,7 +391,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -400,14 +400,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.Package created = new Data.Package();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     static void Write(Data.Quest value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.Quest)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Quest), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.Quest)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Quest), value.GetType());
         int index = value.index;
         if (index == 0) {
         } else {
@@ -452,7 +452,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 1: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 int number = reader.ReadInt32();
@@ -462,7 +462,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 2: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -472,7 +472,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 3: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -482,7 +482,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 4: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string text = reader.ReadString();
@@ -492,7 +492,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 5: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 bool flag = reader.ReadBoolean();
@@ -502,7 +502,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 100: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string key = reader.ReadString();
@@ -512,7 +512,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -521,19 +521,19 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.Quest created = new Data.Quest();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     static void Write(Data.Root value, ProtoBuf.ProtoWriter writer) {
-        if (((object)value).GetType() != typeof(Data.Root)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Root), ((object)value).GetType());
+        if (value.GetType() != typeof(Data.Root)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Root), value.GetType());
         Data.GameData savedata = value.savedata;
         if (savedata == null) {
         } else {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
-            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)savedata, writer);
+            ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(savedata, writer);
             Write(savedata, writer);
             ProtoBuf.ProtoWriter.EndSubItem(token, writer);
         }
@@ -543,7 +543,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             foreach (Data.Package package in packageTables) {
                 if (package == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)package, writer);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(package, writer);
                 Write(package, writer);
                 ProtoBuf.ProtoWriter.EndSubItem(token, writer);
             }
@@ -563,7 +563,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             foreach (Data.Quest quest in quests) {
                 if (quest == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, writer);
-                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem((object)quest, writer);
+                ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(quest, writer);
                 Write(quest, writer);
                 ProtoBuf.ProtoWriter.EndSubItem(token, writer);
             }
@@ -576,7 +576,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 1: {
                 if (value == null) {
                     Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 Data.GameData savedata = value.savedata;
@@ -590,7 +590,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 2: {
                 if (value == null) {
                     Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 Data.Package[] oldItems = value.packageTables;
@@ -604,7 +604,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 Data.Package[] merged = new Data.Package[oldCount + newItems.Count];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.packageTables = merged;
                 break;
@@ -612,7 +612,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 3: {
                 if (value == null) {
                     Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 string[] oldItems = value.colorset;
@@ -623,7 +623,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 string[] merged = new string[oldCount + newItems.Count];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.colorset = merged;
                 break;
@@ -631,7 +631,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             case 4: {
                 if (value == null) {
                     Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 Data.Quest[] oldItems = value.quests;
@@ -645,7 +645,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
                 } while (reader.TryReadFieldHeader(fieldNumber));
                 int oldCount = (oldItems != null) ? oldItems.Length : 0;
                 Data.Quest[] merged = new Data.Quest[oldCount + newItems.Count];
-                if (oldCount != 0) oldItems.CopyTo((System.Array)merged, 0);
+                if (oldCount != 0) oldItems.CopyTo(merged, 0);
                 newItems.CopyTo(merged, oldCount);
                 if (merged != null) value.quests = merged;
                 break;
@@ -653,7 +653,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             default: {
                 if (value == null) {
                     Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+                    ProtoBuf.ProtoReader.NoteObject(created, reader);
                     value = created;
                 }
                 reader.SkipField();
@@ -662,14 +662,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         }
         if (value == null) {
             Data.Root created = new Data.Root();
-            ProtoBuf.ProtoReader.NoteObject((object)created, reader);
+            ProtoBuf.ProtoReader.NoteObject(created, reader);
             value = created;
         }
         return value;
     }
 
     protected override int GetKeyImpl(System.Type key) {
-        return ((System.Collections.IList)(knownTypes)).IndexOf(key);
+        return ((System.Collections.IList)knownTypes).IndexOf(key);
     }
 
     protected override void Serialize(int key, object value, ProtoBuf.ProtoWriter dest) {
