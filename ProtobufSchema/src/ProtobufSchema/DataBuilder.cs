@@ -19,9 +19,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 100: {
                 if (value == null) {
-                    Data.GameData created = new Data.GameData();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.GameData();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string key = reader.ReadString();
                 if (key != null) value.key = key;
@@ -29,18 +28,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.GameData created = new Data.GameData();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.GameData();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.GameData created = new Data.GameData();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.GameData();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
@@ -86,9 +83,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 1: {
                 if (value == null) {
-                    Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 byte[][] oldItems = value.solution;
                 System.Collections.Generic.List<byte[]> newItems = new System.Collections.Generic.List<byte[]>();
@@ -105,19 +101,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 2: {
                 if (value == null) {
-                    Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                byte colorsetIdx = reader.ReadByte();
-                value.colorsetIdx = colorsetIdx;
+                value.colorsetIdx = reader.ReadByte();
                 break;
             }
             case 3: {
                 if (value == null) {
-                    Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 Data.Level.SpecialBlock[] oldItems = value.special;
                 System.Collections.Generic.List<Data.Level.SpecialBlock> newItems = new System.Collections.Generic.List<Data.Level.SpecialBlock>();
@@ -137,9 +130,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 100: {
                 if (value == null) {
-                    Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string key = reader.ReadString();
                 if (key != null) value.key = key;
@@ -147,18 +139,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.Level created = new Data.Level();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.Level created = new Data.Level();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.Level();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
@@ -190,29 +180,24 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 1: {
                 if (value == null) {
-                    Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level.SpecialBlock();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                int number = reader.ReadInt32();
-                value.colorIdx = number;
+                value.colorIdx = reader.ReadInt32();
                 break;
             }
             case 2: {
                 if (value == null) {
-                    Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level.SpecialBlock();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                int number = reader.ReadInt32();
-                value.blockIdx = number;
+                value.blockIdx = reader.ReadInt32();
                 break;
             }
             case 3: {
                 if (value == null) {
-                    Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level.SpecialBlock();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.type = text;
@@ -220,18 +205,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Level.SpecialBlock();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.Level.SpecialBlock created = new Data.Level.SpecialBlock();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.Level.SpecialBlock();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
@@ -298,9 +281,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 1: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.name = text;
@@ -308,9 +290,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 2: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.releaseVersion = text;
@@ -318,29 +299,24 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 3: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                bool flag = reader.ReadBoolean();
-                value.onSale = flag;
+                value.onSale = reader.ReadBoolean();
                 break;
             }
             case 4: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                bool flag = reader.ReadBoolean();
-                value.onLive = flag;
+                value.onLive = reader.ReadBoolean();
                 break;
             }
             case 5: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.prevPackageName = text;
@@ -348,9 +324,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 6: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.nextPackageName = text;
@@ -358,9 +333,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 7: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 Data.Level[] oldItems = value.levels;
                 System.Collections.Generic.List<Data.Level> newItems = new System.Collections.Generic.List<Data.Level>();
@@ -380,9 +354,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 100: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string key = reader.ReadString();
                 if (key != null) value.key = key;
@@ -390,18 +363,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.Package created = new Data.Package();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Package();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.Package created = new Data.Package();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.Package();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
@@ -451,19 +422,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 1: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                int number = reader.ReadInt32();
-                value.index = number;
+                value.index = reader.ReadInt32();
                 break;
             }
             case 2: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.brief = text;
@@ -471,9 +439,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 3: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.name = text;
@@ -481,9 +448,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 4: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string text = reader.ReadString();
                 if (text != null) value.content = text;
@@ -491,19 +457,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 5: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                bool flag = reader.ReadBoolean();
-                value.isHidden = flag;
+                value.isHidden = reader.ReadBoolean();
                 break;
             }
             case 100: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string key = reader.ReadString();
                 if (key != null) value.key = key;
@@ -511,18 +474,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.Quest created = new Data.Quest();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Quest();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.Quest created = new Data.Quest();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.Quest();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
@@ -575,23 +536,19 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
         while ((field = reader.ReadFieldHeader()) > 0) switch (field) {
             case 1: {
                 if (value == null) {
-                    Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Root();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
-                Data.GameData savedata = value.savedata;
                 ProtoBuf.SubItemToken token = ProtoBuf.ProtoReader.StartSubItem(reader);
-                Data.GameData readData = Read(savedata, reader);
+                Data.GameData savedata = Read(value.savedata, reader);
                 ProtoBuf.ProtoReader.EndSubItem(token, reader);
-                savedata = readData;
                 if (savedata != null) value.savedata = savedata;
                 break;
             }
             case 2: {
                 if (value == null) {
-                    Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Root();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 Data.Package[] oldItems = value.packageTables;
                 System.Collections.Generic.List<Data.Package> newItems = new System.Collections.Generic.List<Data.Package>();
@@ -611,9 +568,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 3: {
                 if (value == null) {
-                    Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Root();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 string[] oldItems = value.colorset;
                 System.Collections.Generic.List<string> newItems = new System.Collections.Generic.List<string>();
@@ -630,9 +586,8 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             case 4: {
                 if (value == null) {
-                    Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Root();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 Data.Quest[] oldItems = value.quests;
                 System.Collections.Generic.List<Data.Quest> newItems = new System.Collections.Generic.List<Data.Quest>();
@@ -652,18 +607,16 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
             default: {
                 if (value == null) {
-                    Data.Root created = new Data.Root();
-                    ProtoBuf.ProtoReader.NoteObject(created, reader);
-                    value = created;
+                    value = new Data.Root();
+                    ProtoBuf.ProtoReader.NoteObject(value, reader);
                 }
                 reader.SkipField();
                 break;
             }
         }
         if (value == null) {
-            Data.Root created = new Data.Root();
-            ProtoBuf.ProtoReader.NoteObject(created, reader);
-            value = created;
+            value = new Data.Root();
+            ProtoBuf.ProtoReader.NoteObject(value, reader);
         }
         return value;
     }
