@@ -148,7 +148,7 @@ public class BoardDrawer : MonoBehaviour {
 		BlockProperty blockProperty = block.GetComponent<BlockProperty>();
 		blockProperty.type = "floor";
 		FindInAllChildren( block, "x" ).SetActive( false );
-		FindInAllChildren( block, "floor" ).GetComponent<tk2dSprite>().color = new Color32( 211, 211, 211, 255 );
+		FindInAllChildren( block, "floor" ).GetComponent<tk2dSprite>().color = floorColor;
 		FindInAllChildren( block, "x" ).GetComponent<Animator>().ResetTrigger( "x" );
 		FindInAllChildren( block, "x" ).GetComponent<Animator>().ResetTrigger( "+" );
 		FindInAllChildren( block, "x" ).transform.localRotation = Quaternion.Euler( new Vector3( 0, 0, -45f ) );
@@ -198,8 +198,8 @@ public class BoardDrawer : MonoBehaviour {
 			if( solution[ i ] == null || solution[ i ].Length == 0 ) break;
 			for( int j = 0; j < solution[ i ].Length; j ++ ) {
 				int idx = solution[ i ][ j ];
-				var xIdx = idx % 8;
-				var yIdx = idx / 8;
+				var xIdx = idx % maxLength;
+				var yIdx = idx / maxLength;
 				if( xIdx > maxX ) maxX = xIdx;
 				if( xIdx < minX ) minX = xIdx;
 				if( yIdx > maxY ) maxY = yIdx;
@@ -516,9 +516,9 @@ public class BoardDrawer : MonoBehaviour {
 
 	public void SetHintObjColor(Transform block, int colorIdx) {
 		Color32 color = new Color32();
-		color.r = (byte)PlayManager.colorSet[ colorIdx ].r;
-		color.g = (byte)PlayManager.colorSet[ colorIdx ].g;
-		color.b = (byte)PlayManager.colorSet[ colorIdx ].b;
+		color.r = PlayManager.colorSet[ colorIdx ].r;
+		color.g = PlayManager.colorSet[ colorIdx ].g;
+		color.b = PlayManager.colorSet[ colorIdx ].b;
 		color.a = 75;
 		block.GetComponent<tk2dSprite>().color = color;
 	}
