@@ -9,7 +9,6 @@ public class QuestBox : BMRecycler {
     private GameObject check;
     private Data.Quest quest;
     public void Init(int idx) {
-        int cnt = DataContainer<Data.Root>.Data.quests.Length;
         this.quest = DataContainer<Data.Root>.Data.quests[idx];
         if (quest.record.isClear) {
             background.spriteName = string.Format("img_quest_open");

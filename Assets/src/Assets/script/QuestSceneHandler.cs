@@ -75,8 +75,6 @@ public class QuestSceneHandler : MonoBehaviour, IGameScene, IHandlerBase {
 	}
 
     public void UpdateAchieveTxt() {
-        string txt = string.Empty;
-        txt = CCQuest.ClearedNum().ToString() + "/" + DataContainer<Data.Root>.Data.quests.Length.ToString();
-        achieveTxt.text = txt;
+        achieveTxt.text = CCQuest.ClearedNum().ToString() + "/" + DataContainer<Data.Root>.Data.quests.Length.ToString();
     }
 }

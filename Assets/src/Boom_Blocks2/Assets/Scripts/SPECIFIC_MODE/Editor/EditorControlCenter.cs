@@ -155,7 +155,6 @@ public class EditorControlCenter : MonoBehaviour
 
     void LoadCurrentLevel()
     {
-        var currentLevel = dataHandler.GetCurrentLevel(LOAD_TYPE.ROOT_ONLY);
         GoCurrentLevel(LOAD_TYPE.ROOT_ONLY);
     }
 
