@@ -7,8 +7,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.GameData value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.GameData)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.GameData), value.GetType());
         string key = value.key;
-        if (key == null) {
-        } else {
+        if (key != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(key, writer);
         }
@@ -45,8 +44,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.Level value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.Level)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level), value.GetType());
         byte[][] solution = value.solution;
-        if (solution == null) {
-        } else {
+        if (solution != null) {
             foreach (byte[] row in solution) {
                 if (row == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
@@ -54,14 +52,12 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
         }
         byte colorsetIdx = value.colorsetIdx;
-        if (colorsetIdx == 0) {
-        } else {
+        if (colorsetIdx != 0) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteByte(colorsetIdx, writer);
         }
         Data.Level.SpecialBlock[] special = value.special;
-        if (special == null) {
-        } else {
+        if (special != null) {
             foreach (Data.Level.SpecialBlock block in special) {
                 if (block == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
@@ -71,8 +67,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
         }
         string key = value.key;
-        if (key == null) {
-        } else {
+        if (key != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(key, writer);
         }
@@ -156,20 +151,17 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.Level.SpecialBlock value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.Level.SpecialBlock)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Level.SpecialBlock), value.GetType());
         int colorIdx = value.colorIdx;
-        if (colorIdx == 0) {
-        } else {
+        if (colorIdx != 0) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt32(colorIdx, writer);
         }
         int blockIdx = value.blockIdx;
-        if (blockIdx == 0) {
-        } else {
+        if (blockIdx != 0) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt32(blockIdx, writer);
         }
         string type = value.type;
-        if (type == null) {
-        } else {
+        if (type != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(type, writer);
         }
@@ -222,44 +214,37 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.Package value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.Package)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Package), value.GetType());
         string name = value.name;
-        if (name == null) {
-        } else {
+        if (name != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(name, writer);
         }
         string releaseVersion = value.releaseVersion;
-        if (releaseVersion == null) {
-        } else {
+        if (releaseVersion != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(releaseVersion, writer);
         }
         bool onSale = value.onSale;
-        if (onSale == false) {
-        } else {
+        if (onSale) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteBoolean(onSale, writer);
         }
         bool onLive = value.onLive;
-        if (onLive == false) {
-        } else {
+        if (onLive) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteBoolean(onLive, writer);
         }
         string prevPackageName = value.prevPackageName;
-        if (prevPackageName == null) {
-        } else {
+        if (prevPackageName != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(prevPackageName, writer);
         }
         string nextPackageName = value.nextPackageName;
-        if (nextPackageName == null) {
-        } else {
+        if (nextPackageName != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(6, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(nextPackageName, writer);
         }
         Data.Level[] levels = value.levels;
-        if (levels == null) {
-        } else {
+        if (levels != null) {
             foreach (Data.Level level in levels) {
                 if (level == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(7, ProtoBuf.WireType.String, writer);
@@ -269,8 +254,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
         }
         string key = value.key;
-        if (key == null) {
-        } else {
+        if (key != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(key, writer);
         }
@@ -380,38 +364,32 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.Quest value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.Quest)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Quest), value.GetType());
         int index = value.index;
-        if (index == 0) {
-        } else {
+        if (index != 0) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteInt32(index, writer);
         }
         string brief = value.brief;
-        if (brief == null) {
-        } else {
+        if (brief != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(brief, writer);
         }
         string name = value.name;
-        if (name == null) {
-        } else {
+        if (name != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(name, writer);
         }
         string content = value.content;
-        if (content == null) {
-        } else {
+        if (content != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(content, writer);
         }
         bool isHidden = value.isHidden;
-        if (isHidden == false) {
-        } else {
+        if (isHidden) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(5, ProtoBuf.WireType.Variant, writer);
             ProtoBuf.ProtoWriter.WriteBoolean(isHidden, writer);
         }
         string key = value.key;
-        if (key == null) {
-        } else {
+        if (key != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(100, ProtoBuf.WireType.String, writer);
             ProtoBuf.ProtoWriter.WriteString(key, writer);
         }
@@ -491,16 +469,14 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
     static void Write(Data.Root value, ProtoBuf.ProtoWriter writer) {
         if (value.GetType() != typeof(Data.Root)) ProtoBuf.Meta.TypeModel.ThrowUnexpectedSubtype(typeof(Data.Root), value.GetType());
         Data.GameData savedata = value.savedata;
-        if (savedata == null) {
-        } else {
+        if (savedata != null) {
             ProtoBuf.ProtoWriter.WriteFieldHeader(1, ProtoBuf.WireType.String, writer);
             ProtoBuf.SubItemToken token = ProtoBuf.ProtoWriter.StartSubItem(savedata, writer);
             Write(savedata, writer);
             ProtoBuf.ProtoWriter.EndSubItem(token, writer);
         }
         Data.Package[] packageTables = value.packageTables;
-        if (packageTables == null) {
-        } else {
+        if (packageTables != null) {
             foreach (Data.Package package in packageTables) {
                 if (package == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(2, ProtoBuf.WireType.String, writer);
@@ -510,8 +486,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
         }
         string[] colorset = value.colorset;
-        if (colorset == null) {
-        } else {
+        if (colorset != null) {
             foreach (string color in colorset) {
                 if (color == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(3, ProtoBuf.WireType.String, writer);
@@ -519,8 +494,7 @@ public sealed class DataBuilder : ProtoBuf.Meta.TypeModel {
             }
         }
         Data.Quest[] quests = value.quests;
-        if (quests == null) {
-        } else {
+        if (quests != null) {
             foreach (Data.Quest quest in quests) {
                 if (quest == null) continue;
                 ProtoBuf.ProtoWriter.WriteFieldHeader(4, ProtoBuf.WireType.String, writer);
