@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class SpecialBlockHandler : MonoBehaviour
 {
-    public static List<Dictionary<string, object>> specialLevels
+    public static List<Dictionary<string, object>> specialBlocks
     {
         get
         {
@@ -18,9 +18,9 @@ public class SpecialBlockHandler : MonoBehaviour
             if (isSpecialLevel == false) return null;
 
             List<int> ret = new List<int>();
-            for(int i = 0; i < specialLevels.Count; i++)
+            for(int i = 0; i < specialBlocks.Count; i++)
             {
-                Dictionary<string, object> block = specialLevels[i]; 
+                Dictionary<string, object> block = specialBlocks[i]; 
                 if(block["type"].ToString().Equals("star"))
                 {
                     ret.Add((int)block["blockIdx"]);
@@ -37,9 +37,9 @@ public class SpecialBlockHandler : MonoBehaviour
             if (isSpecialLevel == false) return null;
 
             List<int> ret = new List<int>();
-            for (int i = 0; i < specialLevels.Count; i++)
+            for (int i = 0; i < specialBlocks.Count; i++)
             {
-                Dictionary<string, object> block = specialLevels[i];
+                Dictionary<string, object> block = specialBlocks[i];
                 if (block["type"].ToString().Equals("star"))
                 {
                     ret.Add((int)block["colorIdx"]);
