@@ -15,9 +15,9 @@ public class zoomingAnim : MonoBehaviour
         {
             StopCoroutine(anim);
         }
-        anim = StartCoroutine(CoStartZomming());
+        anim = StartCoroutine(CoStartZooming());
     }
-    private IEnumerator CoStartZomming()
+    private IEnumerator CoStartZooming()
     {
         Animator animator = this.gameObject.GetComponent<Animator>();
         animator.SetTrigger("zooming");

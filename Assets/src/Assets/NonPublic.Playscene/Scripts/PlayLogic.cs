@@ -539,11 +539,11 @@ public class PlayLogic : MonoBehaviour
 
         }
 
-        zooming = StartCoroutine(CoStartZommingReset());
+        zooming = StartCoroutine(CoStartZoomingReset());
 
     }
 
-    IEnumerator CoStartZommingReset() {
+    IEnumerator CoStartZoomingReset() {
 
         yield return new WaitForSeconds(0.5f);
 

@@ -220,7 +220,7 @@ public class EditorDrawLogic : MonoBehaviour
     {
         if (IsStartBlock(idx))
             return false; // 시작피스는 별이 될 수 없음
-        return GetClilckedColorIdx(idx) == selectedColorIdx;
+        return GetClickedColorIdx(idx) == selectedColorIdx;
     }
 
     bool IsStartBlock(int idx)
@@ -237,7 +237,7 @@ public class EditorDrawLogic : MonoBehaviour
         return false;
     }
 
-    int GetClilckedColorIdx(int idx)
+    int GetClickedColorIdx(int idx)
     {
         if (Solution[0] == null)
             return 0;
