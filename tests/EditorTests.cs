@@ -43,8 +43,11 @@ public class EditorTests
         Assert.Contains("S1", Board(shown));
         shown = Start.Run("key 1", "drag 4 3", "show");
         Assert.DoesNotContain("S1", Board(shown));
+        Assert.Contains("count2: \"\"", shown);
         Assert.Equal(2, Board(shown).Split("0 ").Length - 1);
-        Assert.DoesNotContain("S0", Board(Start.Run("key R", "show")));
+        shown = Start.Run("key R", "show");
+        Assert.DoesNotContain("S0", Board(shown));
+        Assert.Contains("total: \"0\"", shown);
         Assert.Contains("S0", Board(Start.Run("click color1", "drag 9 10", "show")));
         Assert.DoesNotContain("S0", Board(Start.Run("click btnRemoveAll", "show")));
     }

@@ -85,11 +85,8 @@ public class EditorUIHandler : MonoBehaviour {
 
         for (int i = 0; i < 6; i++)
         {
-            if (NumberOfColorBlocks[i] > 0)
-            {
-                blockNumber[i + 1].text = NumberOfColorBlocks[i].ToString();
-                blockNumber[i + 7].color = tempColorSet[i];
-            }
+            blockNumber[i + 1].text = NumberOfColorBlocks[i] > 0 ? NumberOfColorBlocks[i].ToString() : "";
+            blockNumber[i + 7].color = tempColorSet[i];
         }
         blockNumber[0].text = NumberOfColorBlocks.Sum().ToString();
     }

@@ -70,6 +70,7 @@ public class EditorBoardDrawer : MonoBehaviour
     public void ClearBoard()
     {
         HideOccupyBlocks();
+        EditorUIHandler.Instance.ResetBlockNumber(level);
         EditorDrawLogic.Instance.Reset();
     }
 
