@@ -69,6 +69,8 @@ public class MenuTests
     public void LevelSceneShowsStatusAndOpensPlayableLevels()
     {
         Start.Boot();
+        Assert.Equal("  backgroundImage colour 250.201.82.255", Start.Run("click levels", "show").Split('\n').First(l => l.Contains("backgroundImage")));
+        Start.Run("click back", "click back");
         Start.Clear(0, 0);
         var shown = Start.Run("click levels", "show").Split('\n');
         Assert.Contains("buttons: back, LevelButton x40", shown);

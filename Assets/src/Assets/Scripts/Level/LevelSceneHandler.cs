@@ -40,7 +40,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
         }
 
         bool isNextLvCleared = false;
-        bool isPreLvCleared = false;
+        bool isPreLvCleared = true;
         for (int i = 0; i < levelNum; ++i)
         {
             int indX = i % 5;
@@ -54,7 +54,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 
             isNextLvCleared = package.levels[i].record.isClear;
             LevelButton.STATUS status = LevelButton.STATUS.CLEARED;
-            if(i == 0 || isNextLvCleared)
+            if(isNextLvCleared)
             {
                 status = LevelButton.STATUS.CLEARED;
             }
