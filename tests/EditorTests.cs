@@ -137,6 +137,7 @@ public class EditorTests
         Assert.Contains("color1 colour 250.201.82.255", Start.Run("set EditorControlCenter.colorSetIdx 2", "show"));
         Assert.Contains("btnSaveColor", Start.Run("set EditorControlCenter.colors[0] 1.2.3", "show"));
         Assert.DoesNotContain("btnSaveColor", Start.Run("set EditorControlCenter.levelIdx 5", "show"));
+        Assert.Contains("btnSaveColor", Start.Run("set EditorControlCenter.colors[0] 109.59.189", "set EditorControlCenter.colors[1] 247.145.59", "show"));
     }
 
     [Fact]

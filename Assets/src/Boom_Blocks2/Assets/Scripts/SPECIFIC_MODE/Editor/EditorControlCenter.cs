@@ -294,9 +294,7 @@ public class EditorControlCenter : MonoBehaviour
 
     bool AreColorsChanged()
     {
-        var diff1 = colors_prev.Except(colors).ToList();
-        var diff2 = colors.Except(colors_prev).ToList();
-        return diff1.Any() || diff2.Any();
+        return !colors.SequenceEqual(colors_prev);
     }
 
     void ApplyPackage()
